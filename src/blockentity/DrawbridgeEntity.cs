@@ -1,0 +1,6 @@
+namespace gates.src.blockentity
+{
+    public class DrawbridgeEntity : AbstractMultiBlockEntity
+    {
+    }
+}
