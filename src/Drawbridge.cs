@@ -69,7 +69,8 @@ namespace gates.src.block
                 BlockSelection clonedBlockSel = blockSel.Clone();
                 clonedBlockSel.Position = pos;
                 Block block = GetBlock<Drawbridge>(pos, world);
-                block.OnBlockInteractStart(world, byPlayer, clonedBlockSel);
+                // No main block was found when the start position is still the clicked helper.
+                if (!pos.Equals(blockSel.Position)) block?.OnBlockInteractStart(world, byPlayer, clonedBlockSel);
             }
             return true;
         }

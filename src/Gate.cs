@@ -33,7 +33,8 @@ namespace gates.src.block
                 var clonedBlockSel = blockSel.Clone();
                 clonedBlockSel.Position = pos;
                 var block = GetBlock<Gate>(pos, world);
-                block.OnBlockInteractStart(world, byPlayer, clonedBlockSel);
+                // No main block was found when the start position is still the clicked helper.
+                if (!pos.Equals(blockSel.Position)) block?.OnBlockInteractStart(world, byPlayer, clonedBlockSel);
             }
             return true;
         }

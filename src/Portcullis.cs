@@ -31,7 +31,7 @@ namespace gates.src.block
         {
             if (Code.ToString() == ModelBlock().Code.ToString())
             {
-                GetBlockEntityOfInteraction<PortcullisEntity>(blockSel.Position, world).OnBlockInteract();
+                GetBlockEntityOfInteraction<PortcullisEntity>(blockSel.Position, world)?.OnBlockInteract();
             }
             else
             {
@@ -40,7 +40,8 @@ namespace gates.src.block
                 var clonedBlockSel = blockSel.Clone();
                 clonedBlockSel.Position = pos;
                 var block = GetBlock<Portcullis>(pos, world);
-                block.OnBlockInteractStart(world, byPlayer, clonedBlockSel);
+                // No main block was found when the start position is still the clicked helper.
+                if (!pos.Equals(blockSel.Position)) block?.OnBlockInteractStart(world, byPlayer, clonedBlockSel);
             }
             return true;
         }

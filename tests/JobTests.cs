@@ -79,6 +79,11 @@ namespace gates.tests
             Assert.Equal(new[] { "opened" }, States());
             Use(new BlockPos(2, 3, 0));
             Assert.Equal(new[] { "closed" }, States());
+
+            // Without its main block a part finds no start position and the click does nothing.
+            server.ExchangeBlock(0, Origin);
+            Assert.True(Use(new BlockPos(2, 3, 0)));
+            Assert.Equal(new[] { "closed" }, States());
         }
 
         [Theory]
@@ -116,6 +121,10 @@ namespace gates.tests
             Use(new BlockPos(1, 1, 3));
             Assert.Equal(new[] { "opened" }, States());
             Use(new BlockPos(2, 4, 0));
+            Assert.Equal(new[] { "closed" }, States());
+
+            server.ExchangeBlock(0, Origin);
+            Assert.True(Use(new BlockPos(2, 4, 0)));
             Assert.Equal(new[] { "closed" }, States());
         }
 
