@@ -161,11 +161,11 @@ namespace gates.src.block
                         continue;
                     }
                     if(SupportedOrientation.Contains(OrientationEnum.VERTICAL)){
-                        int verBarTo = 0;
+                        int firstVerticalRow = 0;
                         // When both orientations apply, row 0 of the vertical part is skipped
                         // because the horizontal part already fills that row.
-                        if (SupportedOrientation.Count == 2) verBarTo = 1;
-                        if (rows >= verBarTo) {
+                        if (SupportedOrientation.Count == 2) firstVerticalRow = 1;
+                        if (rows >= firstVerticalRow) {
                             SpacerHelpers.Add(SpacerHelperFactory.CreateSpacerHelper(fields, rows, SpacerBlockNameVertical() + index, OrientationEnum.VERTICAL, withBlock != SpacerGeneratorEnum.NONE ? CloneBlockByBlocktype(SpacerBlockNameVertical(), withBlock) : null));
                         }
                     }
@@ -192,20 +192,20 @@ namespace gates.src.block
             
             foreach (SpacerHelper spacerHelper in availableBlocks)
             {
-                BlockPos pos2;
+                BlockPos candidatePos;
                 if (spacerHelper.Orientation == OrientationEnum.HORIZONTAL)
                 {
-                    pos2 = BlockPosCalculator.GetLeftToRightPositionHorizontal(-1 * spacerHelper.Field, -1 * spacerHelper.Row, facing, pos);
+                    candidatePos = BlockPosCalculator.GetLeftToRightPositionHorizontal(-1 * spacerHelper.Field, -1 * spacerHelper.Row, facing, pos);
                 }
                 else
                 {
-                    pos2 = BlockPosCalculator.GetLeftToRightPositionVertical(-1 * spacerHelper.Field, -1 * spacerHelper.Row, facing, pos);
+                    candidatePos = BlockPosCalculator.GetLeftToRightPositionVertical(-1 * spacerHelper.Field, -1 * spacerHelper.Row, facing, pos);
                 }
 
-                Block block = api.World.BlockAccessor.GetBlock(pos2);
+                Block block = api.World.BlockAccessor.GetBlock(candidatePos);
                 if (block.Code.ToString() == startBlock.Code.ToString())
                 {
-                    result = pos2;
+                    result = candidatePos;
                     break;
                 }
             }
@@ -220,16 +220,16 @@ namespace gates.src.block
         {
             blocksToCheck.ForEach(helper =>
             {
-                BlockPos blockPos2;
+                BlockPos helperPos;
                 if (helper.Orientation == OrientationEnum.HORIZONTAL)
                 {
-                    blockPos2 = BlockPosCalculator.GetLeftToRightPositionHorizontal(helper.Field, helper.Row, facing, blockPosStart);
+                    helperPos = BlockPosCalculator.GetLeftToRightPositionHorizontal(helper.Field, helper.Row, facing, blockPosStart);
                 }
                 else
                 {
-                    blockPos2 = BlockPosCalculator.GetLeftToRightPositionVertical(helper.Field, helper.Row, facing, blockPosStart);
+                    helperPos = BlockPosCalculator.GetLeftToRightPositionVertical(helper.Field, helper.Row, facing, blockPosStart);
                 }
-                world.BlockAccessor.SetBlock(0, blockPos2);
+                world.BlockAccessor.SetBlock(0, helperPos);
             });
         }
 
@@ -285,15 +285,15 @@ namespace gates.src.block
             }
         }
 
-        protected void PlaceBlockHorizontal(Block block, int addField, int addRrow, BlockFacing facing, BlockPos blockPos, IWorldAccessor world)
+        protected void PlaceBlockHorizontal(Block block, int addField, int addRow, BlockFacing facing, BlockPos blockPos, IWorldAccessor world)
         {
-            var newblockpos = BlockPosCalculator.GetLeftToRightPositionHorizontal(addField, addRrow, facing, blockPos);
+            var newblockpos = BlockPosCalculator.GetLeftToRightPositionHorizontal(addField, addRow, facing, blockPos);
             world.BlockAccessor.SetBlock(block.Id, newblockpos);
         }
 
-        protected void PlaceBlockVertical(Block block, int addField, int addRrow, BlockFacing facing, BlockPos blockPos, IWorldAccessor world)
+        protected void PlaceBlockVertical(Block block, int addField, int addRow, BlockFacing facing, BlockPos blockPos, IWorldAccessor world)
         {
-            var newblockpos = BlockPosCalculator.GetLeftToRightPositionVertical(addField, addRrow, facing, blockPos);
+            var newblockpos = BlockPosCalculator.GetLeftToRightPositionVertical(addField, addRow, facing, blockPos);
             world.BlockAccessor.SetBlock(block.Id, newblockpos);
         }
 

@@ -27,10 +27,10 @@ namespace gates.src.block
         public override void OnEntityCollide(IWorldAccessor world, Entity entity, BlockPos pos, BlockFacing facing, Vec3d collideSpeed, bool isImpact)
         {
             base.OnEntityCollide(world, entity, pos, facing, collideSpeed, isImpact);
-            FloorPlateEntity entity2 = world.BlockAccessor.GetBlockEntity(pos) as FloorPlateEntity;
+            FloorPlateEntity plateEntity = world.BlockAccessor.GetBlockEntity(pos) as FloorPlateEntity;
             // Only the server passes on the collision, and only when the block entity is present.
-            if (world.Side == EnumAppSide.Client || entity2 == null) return;
-            entity2.OnEntityCollide(entity);
+            if (world.Side == EnumAppSide.Client || plateEntity == null) return;
+            plateEntity.OnEntityCollide(entity);
         }
 
     }
