@@ -96,8 +96,7 @@ namespace gates.src.block
         /// </summary>
         public virtual List<OrientationEnum> GetSupportedOrientations()
         {
-            List<OrientationEnum> result = new List<OrientationEnum> { OrientationEnum.VERTICAL };
-            return result;
+            return new List<OrientationEnum> { OrientationEnum.VERTICAL };
         }
 
         #endregion
@@ -118,7 +117,6 @@ namespace gates.src.block
         protected bool BlockPositionsAvailable(int fields, int rows, BlockFacing facing, BlockPos selectedPos, IWorldAccessor world)
         {
             bool available = true;
-            var blockPos = selectedPos;
             var blockPosEnd = selectedPos;
 
             // With both orientations the row offset is passed twice so that the box covers both
@@ -130,7 +128,7 @@ namespace gates.src.block
             }else if (SupportedOrientation.Contains(OrientationEnum.HORIZONTAL)){
                 blockPosEnd = BlockPosCalculator.GetLeftToRightPositionHorizontal(fields - 1, rows - 1, facing, selectedPos);
             }
-            world.BlockAccessor.WalkBlocks(blockPos, blockPosEnd, (block, position) =>
+            world.BlockAccessor.WalkBlocks(selectedPos, blockPosEnd, (block, position) =>
             {
                 if (block.Id != 0)
                 {
@@ -320,8 +318,8 @@ namespace gates.src.block
             foreach (BlockBehavior behavior in BlockBehaviors)
             {
                 EnumHandling handled = EnumHandling.PassThrough;
-                bool handled2 = behavior.OnBlockInteractStart(world, byPlayer, blockSel, ref handled);
-                if (handled != 0)
+                behavior.OnBlockInteractStart(world, byPlayer, blockSel, ref handled);
+                if (handled != EnumHandling.PassThrough)
                 {
                     result = false;
                     break;

@@ -18,8 +18,7 @@ namespace gates.src.block
 
         public override List<OrientationEnum> GetSupportedOrientations()
         {
-            List<OrientationEnum> result = new List<OrientationEnum> { OrientationEnum.VERTICAL, OrientationEnum.HORIZONTAL };
-            return result;
+            return new List<OrientationEnum> { OrientationEnum.VERTICAL, OrientationEnum.HORIZONTAL };
         }
 
         #endregion
@@ -58,7 +57,7 @@ namespace gates.src.block
             if (!DoesBehaviorAllow(world, byPlayer, blockSel)) return true;
             if (Code.ToString() == ModelBlock().Code.ToString())
             {
-                GetBlockEntityOfInteraction<DrawbridgeEntity>(blockSel.Position, world)?.OnBlockInteract(); ;
+                GetBlockEntityOfInteraction<DrawbridgeEntity>(blockSel.Position, world)?.OnBlockInteract();
             }
             else
             {
